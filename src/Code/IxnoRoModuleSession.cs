@@ -1,0 +1,4 @@
+namespace Celeste.Mod.IxnoRo;
+
+public class IxnoRoModuleSession : EverestModuleSession {
+}
