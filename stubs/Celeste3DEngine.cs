@@ -149,11 +149,10 @@ public class Scene3D {
         foreach (Behaviour behaviour in gameObjects.SelectMany(o => o.components.OfType<Behaviour>()).ToList()) {
             behaviour.Update(deltaTime);
         }
-        foreach (GameObject gameObject in gameObjects) {
-            foreach (CollisionDetector detector in gameObject.components.OfType<CollisionDetector>()) {
-                foreach (BoxCollider3D box in gameObjects.Where(o => o != gameObject).SelectMany(o => o.components.OfType<BoxCollider3D>())) {
-                    box.Check(detector);
-                }
+        List<BoxCollider3D> boxes = gameObjects.SelectMany(o => o.components.OfType<BoxCollider3D>()).ToList();
+        foreach (CollisionDetector detector in gameObjects.SelectMany(o => o.components.OfType<CollisionDetector>()).ToList()) {
+            foreach (BoxCollider3D box in boxes.Where(b => b.gameObject != detector.gameObject)) {
+                box.Check(detector);
             }
         }
     }
