@@ -92,6 +92,26 @@ public class IxnoRoTests : IDisposable {
         Assert.True(player.transform.Position.Y > 1);
     }
 
+    // The grounded and wall flags last only while touching: once off the floor or a wall, a jump does nothing.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void NoJumpInTheAirAfterLeavingTheFloorOrAWall(bool wall) {
+        if (wall) {
+            player.transform.SetPosition(new Vector3(-10.7f, 8, 4.5f));
+            movement.speed.X = 8;
+            Frames(1);
+        }
+        else {
+            Frames(120);
+        }
+        Assert.True(wall ? movement.isTouchingWall == 1 : movement.isGrounded);
+        player.transform.SetPosition(new Vector3(20, 5, 20));
+        Frames(1);
+        Frames(1, jump: true);
+        Assert.True(movement.speed.Y < 0);
+    }
+
     // The middle wall spans x -10..-6 and z 2..6; each side is reached in the air, moving toward it.
     [Theory]
     [InlineData(1, -11.2f, 4.5f, 1, 0)]
@@ -193,7 +213,7 @@ public class IxnoRoTests : IDisposable {
         Assert.Equal(0, movement.speed.X);
     }
 
-    // Gravity adds 0.2 a frame and stops adding at -10.
+    // Gravity adds 0.2 a frame and stops adding at -10, or below -5 against a wall.
     [Fact]
     public void FallSpeedCap() {
         player.transform.SetPosition(new Vector3(20, 100, 20));
@@ -203,6 +223,14 @@ public class IxnoRoTests : IDisposable {
         float fallSpeed = movement.speed.Y;
         Assert.InRange(fallSpeed, -10.2f, -10f);
         Frames(1);
+        Assert.Equal(fallSpeed, movement.speed.Y);
+
+        player.transform.SetPosition(new Vector3(-10.7f, 8, 4.5f));
+        movement.speed = new Vector3(8, -8, 0);
+        Frames(1);
+        fallSpeed = movement.speed.Y;
+        Frames(1);
+        Assert.Equal(1, movement.isTouchingWall);
         Assert.Equal(fallSpeed, movement.speed.Y);
     }
 

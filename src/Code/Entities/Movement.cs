@@ -38,7 +38,7 @@ public class Movement(Monocle.Scene scene) : Behaviour {
         if (isTouchingWall != 0 && speed.Y > -5) {
             speed -= gravity;
         }
-        else if (speed.Y > -10) {
+        else if (isTouchingWall == 0 && speed.Y > -10) {
             speed -= gravity;
         }
         

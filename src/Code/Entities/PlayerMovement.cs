@@ -84,8 +84,10 @@ public class PlayerMovement(Monocle.Scene scene) : Movement(scene) {
             forceMoveZFrames--;
         }
         
-        // Reset isColliding
+        // Reset isColliding, isGrounded and isTouchingWall
         isColliding = false;
+        isGrounded = false;
+        isTouchingWall = 0;
     }
     
     public void Jump() {
