@@ -6,9 +6,9 @@ using Monocle;
 namespace Celeste.Mod.IxnoRo.Entities;
 
 [CustomEntity("IxnoRo/MySceneBuilder")]
-public class MySceneBuilder : global::Monocle.Entity {
-    public MySceneBuilder(global::Celeste.EntityData data, Vector2 offset) : base(data.Position + offset) {
-        Collider = (global::Monocle.Collider) new Hitbox(16.0f, 16.0f, -8f, -8f);
+public class MySceneBuilder : Entity {
+    public MySceneBuilder(EntityData data, Vector2 offset) : base(data.Position + offset) {
+        Collider = new Hitbox(16.0f, 16.0f, -8f, -8f);
         EngineEntity.OnEngineLoad += OnEngineLoad;
     }
     
