@@ -1,7 +1,5 @@
-using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Celeste.Mod.Celeste3DEngine;
-using Celeste.Mod.IxnoRo.Entities;
 using Monocle;
 
 namespace Celeste.Mod.IxnoRo.Entities;
@@ -36,7 +34,7 @@ public class PlayerMovement(Monocle.Scene scene) : Movement(scene) {
             maxSpeed = 5.6f;
         }
         else {
-            maxSpeed = 8f;
+            maxSpeed = MAX_SPEED;
         }
             
         // Jump
