@@ -138,11 +138,11 @@ public class MySceneBuilder : Entity {
         
         BoxCollider3D goldenHitbox = new BoxCollider3D(Vector3.One, Vector3.Zero, 0, isTrigger: true);
 
-        MeshRenderer diamondMeshRenderer = new MeshRenderer("strawberry_modified");
+        MeshRenderer goldenMeshRenderer = new MeshRenderer("strawberry_modified");
 
         GoldenMovement goldenMovement = new GoldenMovement(player, null);
 
-        golden.AddComponent<MeshRenderer>(diamondMeshRenderer);
+        golden.AddComponent<MeshRenderer>(goldenMeshRenderer);
         golden.AddComponent<BoxCollider3D>(goldenHitbox);
         golden.AddComponent<GoldenMovement>(goldenMovement);
 
